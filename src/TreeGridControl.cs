@@ -1640,18 +1640,18 @@ namespace BelneVel.KrcTreeGridLib
         }
 
         private void DoMakeVisible(Int32 row) {
-            // Ancestors are expanded top-down. The recursion makes the parent visible first, then
-            // expands it, so each ExpandRow acts on a visible node. This does not scroll;
-            // DoSelectRow scrolls afterwards.
+            // Ancestors are expanded top-down. The recursion makes the parent visible first, also
+            // when it is expanded but hidden, then expands it, so each ExpandRow acts on a visible
+            // node. This does not scroll; DoSelectRow scrolls afterwards.
             if (!this.IsVisible(row)) {
                 RowTag tag = this.GetRowTag(row, true);
                 if (tag.ParentRow >= 0) {
                     RowTag ptag = this.GetRowTag(tag.ParentRow, true);
+                    this.DoMakeVisible(tag.ParentRow);
                     // An ExpandRow on a CollapsedUnhandled parent inserts rows. Row indexes below
                     // the parent then shift, but the target row lies below the parent and is no
                     // longer used here.
                     if (ptag.State != NodeState.Expanded) {
-                        this.DoMakeVisible(tag.ParentRow);
                         this.ExpandRow(tag.ParentRow, true);
                     }
                 }
@@ -1679,7 +1679,7 @@ namespace BelneVel.KrcTreeGridLib
 			bool triedit = !model.OnEndEdit (tag.Node, col, confirm, gridCtrl.CurrentCell.Renderer.ControlValue);
 
 			if (onEdit != null)
-				onEdit (this, new TreeEditEventArgs (confirm ? EditAction.Commit : EditAction.Cancel, tag.Node));
+				onEdit (this, new TreeEditEventArgs (confirm ? EditAction.Confirmed : EditAction.Canceled, tag.Node));
 
 			gridCtrl.RefreshRange (GridRangeInfo.Cell (row + 1, col + 1));
 			// The current cell returns to the tree column of the edited row.
