@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BelneVel.KrcTreeGridLib;
@@ -32,6 +33,36 @@ namespace KrcTreeGridLib.Tests {
 			Assert.True(root.Top > 0);
 			Tree.ColumnHeaders = false;
 			Assert.Equal(0, Cell("root", 1).Top);
+		}
+
+		[Fact]
+		public void PicturesControlsImagesAndCoveredCellsAreDrawn() {
+			Button button = new Button();
+			Model.NodeImage = TestModel.Fill(Color.Blue, 10);
+			Model.Special["A"] = Tuple.Create(CellFlags.TypePicture, (object)TestModel.Fill(Color.Lime, 40));
+			Model.Special["B"] = Tuple.Create(CellFlags.TypeControl, (object)button);
+			Model.Special["C"] = Tuple.Create(CellFlags.TypeCovered, (object)null);
+			Model.Fire(TreeUpdateEventArgs.All());
+			Bitmap bitmap = new Bitmap(Tree.Grid.Width, Tree.Grid.Height);
+			Tree.Grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, Tree.Grid.Size));
+
+			// the image after B's two prefix slots; the picture scaled down to the row
+			Rectangle b = Cell("B", 0), a = Cell("A", 2);
+			Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(b.Left + 2 * Tree.TreeIndentSize + 6, b.Top + b.Height / 2).ToArgb());
+			Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(a.Left + a.Height - 3, a.Top + 2).ToArgb());
+			Assert.Equal(SystemColors.Window.ToArgb(), bitmap.GetPixel(a.Left + a.Height + 3, a.Top + 2).ToArgb());
+			Assert.Same(Tree.Grid, button.Parent);
+			Assert.True(button.Visible);
+			Assert.Equal(Cell("B", 2), button.Bounds);
+			Assert.Equal(80 + 80 - 1, Cell("C", 1).Width);
+
+			// the covered range moves down with its row; the hidden control is taken away
+			Tree.ExpandNode(Model["A"], true);
+			Assert.Equal(80 + 80 - 1, Cell("C", 1).Width);
+			Assert.Equal(80 - 1, Cell("A2", 1).Width);
+			Tree.ExpandNode(Model.Root, false);
+			Tree.Grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, Tree.Grid.Size));
+			Assert.False(button.Visible);
 		}
 
 		[Fact]
@@ -77,6 +108,11 @@ namespace KrcTreeGridLib.Tests {
 			Assert.Equal(NodeState.Expanded, Tree.GetNodeState(Model["A"]));
 			Send(Tree.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
 			Assert.Equal(NodeState.Collapsed, Tree.GetNodeState(Model["A"]));
+			// with the root hidden the buttons move one indent left
+			Tree.RootVisible = false;
+			a = Cell("A", 0);
+			Send(Tree.Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x - Tree.TreeIndentSize, a.Top + a.Height / 2, 0));
+			Assert.Equal(NodeState.Expanded, Tree.GetNodeState(Model["A"]));
 
 			Form.ClientSize = new Size(200, 80);
 			Tree.ExpandAll(true);

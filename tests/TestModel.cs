@@ -40,6 +40,10 @@ namespace KrcTreeGridLib.Tests {
 		public CellFlags ValueFlags = CellFlags.TypeText | CellFlags.Editable;
 		public bool AllowEdit = true, Accept = true;
 		public Color? CustomBack;
+		/// <summary>Drawn in the tree column after the prefix, where set.</summary>
+		public Image NodeImage;
+		/// <summary>Flags and value of column 2 for the nodes named here, in place of the choice.</summary>
+		public Dictionary<string, Tuple<CellFlags, object>> Special = new Dictionary<string, Tuple<CellFlags, object>>();
 		public int ChildRequests;
 		/// <summary>What OnEndEdit got: confirmed and the value.</summary>
 		public List<Tuple<bool, object>> Ends = new List<Tuple<bool, object>>();
@@ -68,17 +72,24 @@ namespace KrcTreeGridLib.Tests {
 		}
 
 		public CellFlags GetCellFlags(object node, int col) {
+			Tuple<CellFlags, object> special;
 			if (col == 0)
-				return CellFlags.TypeText | (CustomBack != null ? CellFlags.CustomStyle : CellFlags.None);
+				return CellFlags.TypeText | (CustomBack != null ? CellFlags.CustomStyle : CellFlags.None)
+					| (NodeImage != null ? CellFlags.HasImage : CellFlags.None);
+			if (col == 2 && Special.TryGetValue(((Node)node).Name, out special))
+				return special.Item1;
 			return col == 1 ? ValueFlags : CellFlags.TypeList | CellFlags.Editable;
 		}
 
 		public object GetCellValue(object node, int col) {
 			Node n = (Node)node;
+			Tuple<CellFlags, object> special;
+			if (col == 2 && Special.TryGetValue(n.Name, out special))
+				return special.Item2;
 			return col == 0 ? n.Name : col == 1 ? (object)n.Value : n.Choice;
 		}
 
-		public Image GetImage(object node, NodeState state) { return null; }
+		public Image GetImage(object node, NodeState state) { return NodeImage; }
 		public bool OnBeginEdit(object node, int col) { return AllowEdit; }
 
 		public bool OnEndEdit(object node, int col, bool confirmed, object newValue) {
@@ -99,6 +110,14 @@ namespace KrcTreeGridLib.Tests {
 		public event TreeUpdateEventHandler Update;
 
 		public void Fire(TreeUpdateEventArgs e) { Update(this, e); }
+
+		/// <summary>A bitmap of one colour.</summary>
+		public static Bitmap Fill(Color color, int size) {
+			Bitmap bitmap = new Bitmap(size, size);
+			using (Graphics g = Graphics.FromImage(bitmap))
+				g.Clear(color);
+			return bitmap;
+		}
 	}
 
 	/// <summary>The control with its grid in reach.</summary>
