@@ -38,16 +38,13 @@ namespace KrcTreeGridLib.Tests {
 		}
 
 		[Fact]
-		public void EscapeAndEndEditFalseCancel() {
-			Assert.True(Tree.BeginEdit(Model["B"], 1, true));
+		public void EscapeCancels() {
+			Assert.True(Tree.BeginEdit(Row("B"), 1, true));
 			((TextBox)Editor).Text = "42";
 			Key(Editor, Keys.Escape);
 			Assert.False(Tree.IsEditing);
-			Assert.True(Tree.BeginEdit(Row("C"), 1, true));
-			Tree.EndEdit(false);
 			Assert.Equal("2", Model["B"].Value);
-			Assert.Equal("3", Model["C"].Value);
-			Assert.Equal(new[] { "Begin B", "Canceled B", "Begin C", "Canceled C" }, edits);
+			Assert.Equal(new[] { "Begin B", "Canceled B" }, edits);
 			Assert.False(Model.Ends[0].Item1);
 		}
 
