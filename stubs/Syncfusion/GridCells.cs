@@ -88,13 +88,11 @@ namespace Syncfusion.Windows.Forms.Grid {
 		}
 	}
 
-	/// <summary>Writes the cell's text in its colour and alignment.</summary>
+	/// <summary>Writes the cell's text in its colour and alignment, over the background the grid filled.</summary>
 	public class GridStaticCellRenderer : GridCellRendererBase {
 		public GridStaticCellRenderer(GridControlBase grid, GridCellModelBase cellModel) : base(grid, cellModel) { }
 
 		protected override void OnDraw(Graphics graphics, Rectangle rcCell, int row, int col, GridStyleInfo style) {
-			using (Brush back = new SolidBrush(style.BackColor))
-				graphics.FillRectangle(back, rcCell);
 			TextFormatFlags align = style.HorizontalAlignment == GridHorizontalAlignment.Right ? TextFormatFlags.Right
 				: style.HorizontalAlignment == GridHorizontalAlignment.Center ? TextFormatFlags.HorizontalCenter
 				: TextFormatFlags.Left;

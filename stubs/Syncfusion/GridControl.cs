@@ -339,7 +339,6 @@ namespace Syncfusion.Windows.Forms.Grid {
 		#region Current cell
 		internal int CurrentRow { get { return curRow; } }
 		internal int CurrentCol { get { return curCol; } }
-		internal bool IsEditing { get { return editing; } }
 
 		internal GridCellRendererBase CurrentRenderer {
 			get { return editing ? editRenderer : GetRenderer(GetViewStyle(curRow, curCol).CellType); }

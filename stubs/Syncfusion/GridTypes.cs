@@ -34,12 +34,10 @@ namespace Syncfusion.Windows.Forms {
 
 		internal ScrollBarWrapper(ScrollBar bar) { this.bar = bar; }
 
-		/// <summary>Scrolls by a page (LargeIncrement, LargeDecrement) or a step.</summary>
+		/// <summary>Scrolls by a page: LargeIncrement or LargeDecrement.</summary>
 		public void SendScrollMessage(ScrollEventType type) {
 			int step = type == ScrollEventType.LargeIncrement ? bar.LargeChange
-				: type == ScrollEventType.LargeDecrement ? -bar.LargeChange
-				: type == ScrollEventType.SmallIncrement ? bar.SmallChange
-				: type == ScrollEventType.SmallDecrement ? -bar.SmallChange : 0;
+				: type == ScrollEventType.LargeDecrement ? -bar.LargeChange : 0;
 			bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Value + step, bar.Maximum - bar.LargeChange + 1));
 		}
 	}
