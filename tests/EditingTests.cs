@@ -18,9 +18,21 @@ namespace KrcTreeGridLib.Tests {
 
 		[Fact]
 		public void ReturnStartsAndCommitsATextEdit() {
+			// a dynamic column lays the grid out again whenever the editor is placed
+			Model.Columns[1] = new ColumnInfo.Dynamic("Value", TextAlignment.Right, 80, 1);
+			Model.Fire(TreeUpdateEventArgs.All());
 			Tree.EditOnReturnColumn = 1;
 			Tree.SelectNode(Model["B"], false);
 			Key(Tree.Grid, Keys.Return);
+			Assert.True(Tree.IsEditing);
+
+			// the open edit lets the grid go idle: endless repaints would end it here
+			int paints = 0;
+			Tree.Grid.Paint += delegate { if (++paints > 10) Tree.EndEdit(false); };
+			for (int i = 0; i < 25; i++) {
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
 			Assert.True(Tree.IsEditing);
 			TextBox box = (TextBox)Editor;
 			Assert.Equal("2", box.Text);

@@ -291,8 +291,12 @@ namespace Syncfusion.Windows.Forms.Grid {
 				DrawRow(g, shown[i], top, area);
 			foreach (Control control in hosted.Where(c => !placed.Contains(c)))
 				control.Visible = false;
-			if (editing && editRenderer is GridTextBoxCellRenderer)
-				editRenderer.Control.Bounds = CellBounds(curRow, curCol);
+			if (editing && editRenderer is GridTextBoxCellRenderer) {
+				// the text box keeps its own height: follow the cell's place and width only
+				Rectangle cell = CellBounds(curRow, curCol);
+				if (editRenderer.Control.Location != cell.Location || editRenderer.Control.Width != cell.Width)
+					editRenderer.Control.Bounds = cell;
+			}
 		}
 
 		private void DrawRow(Graphics g, int row, int top, Rectangle area) {
