@@ -130,6 +130,7 @@ namespace BelneVel.KrcTreeGridLib {
 			graphics.IntersectClip(rcCell);
 			graphics.DrawImage(image, xAlign - w / 2, yAlign - h / 2, w, h);
 			graphics.Clip = clip;
+			clip.Dispose();
 		} // end of OnDraw()
 		#endregion
 	} // end of class PictureCellRenderer

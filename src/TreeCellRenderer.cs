@@ -130,6 +130,7 @@ namespace BelneVel.KrcTreeGridLib {
 
 			// paint the inherited part
 			graphics.Clip = clip;
+			clip.Dispose();
 			// If lPos exceeds the cell width the rest rectangle gets a negative width.
 			Rectangle rcRest = new Rectangle(rcCell.Left + lPos, rcCell.Top,
 				rcCell.Width - lPos, rcCell.Height);
